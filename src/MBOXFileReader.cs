@@ -232,6 +232,7 @@ namespace MBOXMergeTool
                                             if (x_html)
                                             {
                                                 x_html = false;
+                                                fileStart = "From ";
                                             }
                                             File.WriteAllText(fileName, messageData);
                                             fileList.Add(fileName);
@@ -274,7 +275,7 @@ namespace MBOXMergeTool
                                         sb.AppendLine(line);
                                     }
                                 }
-                                catch (Exception ex)
+                                catch (Exception ex) when (!(ex is IOException || ex is UnauthorizedAccessException))
                                 {
                                 }
                             }
@@ -282,7 +283,7 @@ namespace MBOXMergeTool
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception ex) when (!(ex is IOException || ex is UnauthorizedAccessException))
             {
             }
             return fileList;

@@ -83,6 +83,14 @@ namespace MBOXMergeTool.Tests
             }
         }
 
+        private class FolderInTheWayCallback : IProgressCallback
+        {
+            public void SetText(string text)
+            {
+                Directory.CreateDirectory(Path.Combine(Output, "00000001.eml"));
+            }
+        }
+
         private static string Mailbox(int messages)
         {
             string text = "";
@@ -128,6 +136,14 @@ namespace MBOXMergeTool.Tests
         }
 
         [Fact]
+        public void MboxReaderThrowsWhenAMessageFileCannotBeWritten()
+        {
+            Exception ex = Record.Exception(() => new MBOXFileReader().MboxReader(Mailbox(3), false, new FolderInTheWayCallback()));
+
+            Assert.True(ex is IOException || ex is UnauthorizedAccessException, "got " + ex);
+        }
+
+        [Fact]
         public void MboxReaderWritesNothingForAFileThatIsNotAnMbox()
         {
             Assert.Empty(new MBOXFileReader().MboxReader(TestFiles.Write("Subject: hi\n\nFrom me\n")));
@@ -150,18 +166,20 @@ namespace MBOXMergeTool.Tests
                 "Content-Type: multipart/related; boundary=\"c\"\n" +
                 "<p>Hello</p></x-html>\n" +
                 "From ???@??? Tue Jan 02 00:00:00 2024\n" +
-                "From the desk of Bob\n" +
-                "last line\n");
+                "last line\n" +
+                "From carol@example.com Wed Jan 03 00:00:00 2024\n" +
+                "Subject: plain\n");
 
             List<string> files = new MBOXFileReader().MboxReader(path);
 
-            Assert.Equal(2, files.Count);
+            Assert.Equal(3, files.Count);
             string first = File.ReadAllText(files[0]);
             Assert.Contains("Content-Type: multipart/alternative; boundary=\"b\"", first);
             Assert.Contains("Content-Type: text/html; boundary=\"c\"", first);
             Assert.Contains("<p>Hello</p>" + Environment.NewLine, first);
             Assert.DoesNotContain("x-html", first);
-            Assert.EndsWith("From the desk of Bob" + Environment.NewLine + "last line" + Environment.NewLine, File.ReadAllText(files[1]));
+            Assert.EndsWith("2024" + Environment.NewLine + "last line" + Environment.NewLine, File.ReadAllText(files[1]));
+            Assert.StartsWith("From carol@example.com", File.ReadAllText(files[2]));
         }
     }
 }
