@@ -42,7 +42,7 @@ namespace MBOXMergeTool
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
 
@@ -131,7 +131,7 @@ namespace MBOXMergeTool
                 {
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return false;
             }
@@ -169,7 +169,7 @@ namespace MBOXMergeTool
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                 }
 
